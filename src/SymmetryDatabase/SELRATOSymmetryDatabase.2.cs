@@ -3,15 +3,15 @@ using System;
 
 namespace SELRATO.SymmetryDatabase
 {
-    public class SELRATOSymmetryDatabase
+    public partial class SELRATOSymmetryDatabase
     {
         /// <summary>
         /// A single shared instance, created when the class is first used.
         /// </summary>
         public static SELRATOSymmetryDatabase INSTANCE = new SELRATOSymmetryDatabase();
         /// <summary>
-        /// Holds one row of symmetry data as plain fields; the shown code fills none of them, so
-        /// every field starts at its default.
+        /// Holds one row of symmetry data as plain fields, filled by setDatabase from the two
+        /// tables; for an unknown code getAttribute gives zeros and empty strings.
         /// </summary>
         public struct Attribute
         {

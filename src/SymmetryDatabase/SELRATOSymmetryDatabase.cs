@@ -18,6 +18,14 @@ namespace SELRATO.SymmetryDatabase
             }
         }
 
+        private string SG_TXT
+        {
+            get
+            {
+                return SELRATO.BasicSymmetry.SELRATOBasicSymmetry.SG1521_txt;
+            }
+        }
+
         #region Constructor and property
 
         private SELRATOSymmetryDatabase()
