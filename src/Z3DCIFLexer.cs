@@ -5,7 +5,7 @@ namespace SELRATO
 {
     /// <summary>
     /// Splits CIF text into a flat token list in one forward pass. It is not thread-safe, and each
-    /// call reuses the same token list.
+    /// call returns a new token list.
     /// </summary>
     public class Z3DCIFLexer
     {
@@ -15,8 +15,7 @@ namespace SELRATO
         }
 
         /// <summary>
-        /// Tokens from earlier calls are not cleared, so calling this twice on one lexer returns
-        /// one list holding both results.
+        /// Returns only this text's tokens; a list returned by an earlier call is left unchanged.
         /// </summary>
         public List<Z3DCIFToken> tokensFromString(string str)
         {
@@ -28,6 +27,7 @@ namespace SELRATO
         private void prepare(string str)
         {
             this.targetString = str;
+            this.workingTokens = new List<Z3DCIFToken>();
             this.workingRange = new NSRange(0, 0);
             this.lineRange = new NSRange(0, 0);
         }
@@ -62,7 +62,7 @@ namespace SELRATO
             {
                 this.stringBlock();
             }
-            else if (c.Equals('l') && this.targetString.Substring(this.nextPosition(), 5).Equals("loop_"))
+            else if (c.Equals('l') && String.CompareOrdinal(this.targetString, this.nextPosition(), "loop_", 0, 5) == 0)
             {
                 this.loop();
             }
@@ -488,8 +488,7 @@ namespace SELRATO
                     break;
                 }
 
-                // Any character after the first one counts, so "+." also passes as a number.
-                if (numberNoDotCharacterSet.Contains(this.targetString[i]) || i > this.workingRange.location)
+                if (numberNoOpCharacterSet.Contains(this.targetString[i]))
                 {
                     isNumber = true;
                 }
