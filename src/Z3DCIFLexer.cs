@@ -117,13 +117,18 @@ namespace SELRATO
         }
 
         /// <summary>
-        /// lineRange.length counts the newline characters passed so far, so lineRange tracks a line
-        /// number, not a character offset.
+        /// lineRange.length counts the line ends passed so far, so lineRange tracks a line number,
+        /// not a character offset. A "\r\n" pair is passed in one step as one line end.
         /// </summary>
         private void incrementPosition()
         {
             if (this.newlineCharacterSet().Contains(this.nextCharacter()))
             {
+                if (this.nextCharacter() == '\r' && this.nextPosition() + 1 < this.targetString.Length && this.targetString[this.nextPosition() + 1] == '\n')
+                {
+                    this.workingRange.length++;
+                }
+
                 this.lineRange.length++;
             }
 
@@ -243,7 +248,9 @@ namespace SELRATO
 
             if (c.Equals('#'))
             {
+                // The comment has passed the newline, so the next line goes back to lineHead().
                 this.comment();
+                return;
             }
             else if (c.Equals('_'))
             {
@@ -509,16 +516,19 @@ namespace SELRATO
                 this.addToken(Z3DCIFTokenType.Z3DCIFTokenNumber);
                 this.nextRange();
 
-                // The scan for ")" has no end-of-text check, so an unclosed "(" reads past the end
-                // of the string and throws.
+                // An unclosed "(" is ended at the newline or at the end of the text.
                 if (this.isNextEOF() == false && this.nextCharacter() == '(')
                 {
-                    while (this.nextCharacter() != ')')
+                    while (!this.isNextEOF() && !this.isNextNewLine() && this.nextCharacter() != ')')
                     {
                         this.incrementPosition();
                     }
 
-                    this.incrementPosition();
+                    if (!this.isNextEOF() && this.nextCharacter() == ')')
+                    {
+                        this.incrementPosition();
+                    }
+
                     this.addToken(Z3DCIFTokenType.Z3DCIFTokenStandardDeviation);
                     this.nextRange();
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -82,10 +83,9 @@ namespace SELRATO.CrystalData
                             if (c == '*' || c == '/')
                             {
                                 float n;
-                                // Uses the current culture, so "1.5" may not parse where the
-                                // decimal separator is a comma. Parts that fail to parse are
-                                // dropped without notice.
-                                if (float.TryParse(m_buffer.ToString(), out n))
+                                // Read with the invariant culture, so "1.5" is 1.5 everywhere.
+                                // Parts that fail to parse are dropped without notice.
+                                if (float.TryParse(m_buffer.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out n))
                                 {
                                     m_nums.Add(n);
                                     m_ops.Add(c);
@@ -99,7 +99,7 @@ namespace SELRATO.CrystalData
                         }
                         {
                             float n;
-                            if (float.TryParse(m_buffer.ToString(), out n))
+                            if (float.TryParse(m_buffer.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out n))
                             {
                                 m_nums.Add(n);
                             }
@@ -169,7 +169,7 @@ namespace SELRATO.CrystalData
                             if (c == '*' || c == '/')
                             {
                                 float n;
-                                if (float.TryParse(m_buffer.ToString(), out n))
+                                if (float.TryParse(m_buffer.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out n))
                                 {
                                     m_nums.Add(n);
                                     m_ops.Add(c);
@@ -183,7 +183,7 @@ namespace SELRATO.CrystalData
                         }
                         {
                             float n;
-                            if (float.TryParse(m_buffer.ToString(), out n))
+                            if (float.TryParse(m_buffer.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out n))
                             {
                                 m_nums.Add(n);
                             }
@@ -251,7 +251,7 @@ namespace SELRATO.CrystalData
                             if (c == '*' || c == '/')
                             {
                                 float n;
-                                if (float.TryParse(m_buffer.ToString(), out n))
+                                if (float.TryParse(m_buffer.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out n))
                                 {
                                     m_nums.Add(n);
                                     m_ops.Add(c);
@@ -265,7 +265,7 @@ namespace SELRATO.CrystalData
                         }
                         {
                             float n;
-                            if (float.TryParse(m_buffer.ToString(), out n))
+                            if (float.TryParse(m_buffer.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out n))
                             {
                                 m_nums.Add(n);
                             }

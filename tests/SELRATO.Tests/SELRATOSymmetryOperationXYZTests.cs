@@ -1,3 +1,4 @@
+using System.Globalization;
 using SELRATO.CrystalData;
 using Xunit;
 
@@ -31,6 +32,26 @@ namespace SELRATO.Tests
             Assert.Equal(0.3, v[0], 6);
             Assert.Equal(0.5, v[1], 6);
             Assert.Equal(0.1 + 1.0 / 6.0, v[2], 6);
+        }
+
+        [Fact]
+        public void decimalConstantReadsTheSameInEveryCulture()
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            try
+            {
+                CultureInfo.CurrentCulture = comma;
+                double[] v = new SELRATOSymmetryOperationXYZ("x+0.25,y,z").transform(new double[] { 0.5, 0, 0 });
+
+                Assert.Equal(0.75, v[0], 6);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
     }
 }

@@ -65,6 +65,26 @@ namespace SELRATO.Tests
         }
 
         [Fact]
+        public void lineAfterACommentStartsALoopOrTextBlock()
+        {
+            List<string> tokens = describe(new Z3DCIFLexer().tokensFromString("# a\nloop_\n# b\n;\nt\n;\n"));
+
+            Assert.Equal(new List<string>
+            {
+                "Comment:# a", "Loop:loop_", "NewLine:", "Comment:# b",
+                "QuoteBegin:;", "NewLine:;", "String:t\n", "QuoteEnd:;", "NewLine:;",
+            }, tokens);
+        }
+
+        [Fact]
+        public void crlfEndsALineOnce()
+        {
+            List<string> tokens = describe(new Z3DCIFLexer().tokensFromString("_a 1\r\n_b 2\r\n"));
+
+            Assert.Equal(new List<string> { "Name:_a", "Number:1", "NewLine:", "Name:_b", "Number:2", "NewLine:" }, tokens);
+        }
+
+        [Fact]
         public void lineStartingWithLNearTheEndIsAnItem()
         {
             List<string> tokens = describe(new Z3DCIFLexer().tokensFromString("_a 1\nlx"));
