@@ -41,12 +41,11 @@ namespace SELRATO.SymmetryDatabase
         private void setDatabase()
         {
             Dictionary<string, string> OpsymDictionary = new Dictionary<string, string>();
-            OpsymDictionary.Clear();
-            string[] SG_OpsymStrs, strs;
+            string[] SG_OpsymStrs, SG_OpsymLines;
             // Splitting on all newline forms with RemoveEmptyEntries lets the text use any line
             // ending and tolerates blank lines.
-            strs = SG_OP_TXT.Split(new[] { Environment.NewLine, "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string str in strs)
+            SG_OpsymLines = SG_OP_TXT.Split(new[] { Environment.NewLine, "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (string str in SG_OpsymLines)
             {
                 SG_OpsymStrs = str.Split(new[] { "\t" }, StringSplitOptions.None);
                 // Rows with fewer than three tab-separated fields are skipped without error; extra
@@ -62,10 +61,10 @@ namespace SELRATO.SymmetryDatabase
                 }
             }
 
-            string[] SG_Strs, Strs;
-            Strs = SG_TXT.Split(new[] { Environment.NewLine, "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] SG_Strs, SG_Lines;
+            SG_Lines = SG_TXT.Split(new[] { Environment.NewLine, "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             m_attributes.Clear();
-            foreach (string Str in Strs)
+            foreach (string Str in SG_Lines)
             {
                 SG_Strs = Str.Split(new[] { "\t" }, StringSplitOptions.None);
                 // Rows with fewer than 16 fields are skipped; column 3 is never read. int.Parse
@@ -76,7 +75,7 @@ namespace SELRATO.SymmetryDatabase
                     // Every row in SG_TXT must have a matching op-table entry with the same table
                     // and sub number, or this indexer throws KeyNotFoundException and construction
                     // aborts.
-                    string SymmeryOpertaion = OpsymDictionary[TScode];
+                    string SymmetryOperation = OpsymDictionary[TScode];
 
                     Attribute tmpAttri = new Attribute()
                     {
@@ -95,7 +94,7 @@ namespace SELRATO.SymmetryDatabase
                         Laue = SG_Strs[13],
                         Crystal_System_No = int.Parse(SG_Strs[14]),
                         Crystal_System = SG_Strs[15],
-                        Symmery_Opertaion = SymmeryOpertaion,
+                        Symmery_Opertaion = SymmetryOperation,
                     };
 
                     // A repeated table.sub code in SG_TXT throws here, not overwrite.
@@ -331,9 +330,7 @@ namespace SELRATO.SymmetryDatabase
             {
                 if (item.Value.Table_No == ITNo)
                 {
-                    string tmp1 = item.Value.Main_axis_Setting;
-                    string tmp2 = item.Value.TScode;
-                    var tuple = Tuple.Create(tmp1, tmp2);
+                    var tuple = Tuple.Create(item.Value.Main_axis_Setting, item.Value.TScode);
                     if (!result.Contains(tuple))
                     {
                         result.Add(tuple);
@@ -355,9 +352,7 @@ namespace SELRATO.SymmetryDatabase
                 HMShort = HMShort.Trim();
                 if (item.Value.Crystal_System == crystalsytem && item.Value.Point_Group_HM == pointgroupHM && HMShort == hmsymbol)
                 {
-                    string tmp1 = item.Value.Main_axis_Setting;
-                    string tmp2 = item.Value.TScode;
-                    var tuple = Tuple.Create(tmp1, tmp2);
+                    var tuple = Tuple.Create(item.Value.Main_axis_Setting, item.Value.TScode);
                     if (!result.Contains(tuple))
                     {
                         result.Add(tuple);
