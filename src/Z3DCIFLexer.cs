@@ -505,7 +505,7 @@ namespace SELRATO
                     targetCharacterSet = numberNoDotCharacterSet;
                 }
 
-                if (new HashSet<Char>() { '.' }.Contains(this.targetString[i]))
+                if (this.targetString[i] == '.')
                 {
                     targetCharacterSet = numberNoOpCharacterSet;
                 }
