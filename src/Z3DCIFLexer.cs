@@ -124,7 +124,7 @@ namespace SELRATO
         {
             if (this.newlineCharacterSet().Contains(this.nextCharacter()))
             {
-                if (this.nextCharacter() == '\r' && this.nextPosition() + 1 < this.targetString.Length && this.targetString[this.nextPosition() + 1] == '\n')
+                if (String.CompareOrdinal(this.targetString, this.nextPosition(), "\r\n", 0, 2) == 0)
                 {
                     this.workingRange.length++;
                 }
